@@ -55,10 +55,10 @@ public class GameMode : MonoBehaviour {
 
         restartBtn.OnClickAsObservable().Subscribe(_ =>
         {
-            VSound.Play("repeat");
             // Disable/enable cycle reruns OnDisable and OnEnable to restart the mode from scratch.
             gameObject.SetActive(false);
             gameObject.SetActive(true);
+            VSound.Play("repeat");
         }).AddTo(disposable);
 
         shotBtn.OnClickAsObservable().Do(_ => { webCamera.PlayCamera(false);shotBtn.gameObject.SetActive(false);switchBtn.gameObject.SetActive(false); }).Delay(TimeSpan.FromSeconds(0f)).Subscribe(_ =>
@@ -87,7 +87,7 @@ public class GameMode : MonoBehaviour {
         disposable.Clear();
         // Jumps any running sweep to its end so it stops writing to maskRect after the mode
         // closes.
-        tweener.Complete();
+        tweener?.Complete();
         var list = GameObject.FindObjectsOfType<AudioSource>();
         foreach (var s in list)
         {
