@@ -12,9 +12,11 @@ using Xunit;
 
 public class GameTests
 {
-    // A start with no preferences file, items open saved in PlayerPrefs, then the commands.
+    // A start on an English system with no preferences file, items open saved in PlayerPrefs, then
+    // the commands.
     static Scene start(int[] open, params string[] commands)
     {
+        CultureInfo.CurrentUICulture = new CultureInfo("en-US");
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         PlayerPrefs.DeleteAll();
         foreach (var i in open) PlayerPrefs.SetInt("item" + i, 1);
@@ -135,17 +137,16 @@ public class GameTests
     [Fact]
     public void russianSystemGetsRussianTextOthersEnglish()
     {
-        var culture = CultureInfo.CurrentUICulture;
+        start([]);
         CultureInfo.CurrentUICulture = new CultureInfo("ru-RU");
         Assert.Equal("Да", LanguageController.GetString("yes"));
         Assert.Equal("nothing", LanguageController.GetString("nothing"));
-        var scene = start([], "tap openDrink");
+        var scene = play(new Scene(), "tap openDrink");
         Assert.Equal("Выбери\nпредмет", scene.title.text);
         Assert.Equal("Потряси телефон!", scene.drinkMode.textShake.text);
         CultureInfo.CurrentUICulture = new CultureInfo("en-US");
         Assert.Equal("Yes", LanguageController.GetString("yes"));
-        Assert.Equal("Choose an item", start([]).title.text);
-        CultureInfo.CurrentUICulture = culture;
+        Assert.Equal("Choose an item", new Scene().title.text);
     }
 
     [Fact]
