@@ -424,7 +424,7 @@ public static class Engine
         var hit = Object.FindObjectsOfType<Button>().LastOrDefault(b =>
         {
             var r = (RectTransform)b.transform;
-            return r.rect.Contains(point - (Vector2)r.position)
+            return RectTransformUtility.ScreenPointToLocalPointInRectangle(r, point, null, out var local) && r.rect.Contains(local)
                 && b.GetComponents<ICanvasRaycastFilter>().All(f => f.IsRaycastLocationValid(point, null));
         });
         if (hit != null && hit.interactable) hit.onClick.Invoke();
