@@ -40,6 +40,7 @@ public class DrinkMode : MonoBehaviour
 	public bool isDrinkUp;
 
     CompositeDisposable disposable, disposableShake;
+    Tweener tweener;
 	int num;
 
     public float hightCanvas=1280;
@@ -103,7 +104,7 @@ public class DrinkMode : MonoBehaviour
             // Refill needs a harder sideways shake (±1.7) and only triggers when the glass is
             // already empty.
             if (accelV3.Value.x>1.7f||accelV3.Value.x<-1.7f)
-                if (isEmpty.Value)
+                if (isEmpty.Value && !isDrinkUp)
                 {
                     DrinkUp();
                 }
@@ -212,6 +213,7 @@ public class DrinkMode : MonoBehaviour
 
         disposable.Clear();
         disposableShake.Clear();
+        tweener?.Complete();
     }
     void Start()
     {
@@ -229,7 +231,7 @@ public class DrinkMode : MonoBehaviour
     {
         isDrinkUp = true;
         inSoundList[num].Play();
-        DOVirtual.Float(0, 1, 2.5f, x =>
+        tweener = DOVirtual.Float(0, 1, 2.5f, x =>
             {
                 fillValue.Value = x;
             }).SetEase(Ease.Linear).OnComplete(() =>

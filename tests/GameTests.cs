@@ -124,13 +124,13 @@ public class GameTests
         Assert.EndsWith("| sounds pour2,fill2", scene.state());
         Assert.True(drink.maskTrans.rotation.z > 0 && Physics2D.gravity.x > 6.8f);
         Assert.True(play(scene, "wait 1.25").drinkMode.textShake.color.a > 0.1f);
-        Assert.Contains("drink fill 1 empty False shake hidden", play(scene, "tilt 1.8 0 0", "wait 0.1", "tilt 0 0 0", "wait 2.6").state());
+        Assert.Contains("drink fill 1 empty False shake hidden", play(scene, "tilt 1.8 0 0", "wait 0.4", "tilt 0 0 0", "wait 2.2").state());
 
         var pushed = fruit.Select(f => f.velocity.y).ToList();
         play(scene, "tilt 0 1.3 0", "wait 0.1");
         Assert.True(fruit[0].velocity.y > pushed[0] && fruit[1].velocity.y > pushed[1]);
         Assert.EndsWith("| sounds ", play(scene, "tilt 0 0 0", "tap back").state());
-        play(scene, "tap openDrink");
+        Assert.EndsWith("| sounds fill2", play(scene, "tap openDrink", "wait 1", "tap back", "tap openDrink", "tilt 1 0 0", "wait 1.6").state());
         Assert.True(fruit[0].Equals(null) && fruit[1].Equals(null) && drink.fruitBodyList.Count == 2);
     }
 
