@@ -22,7 +22,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
 
         var r = (RectTransform)transform;
         Vector2 localPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, sp, eventCamera, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(r, sp, eventCamera, out localPos);
         // Shifts the local point so (0,0) is the rect's bottom-left corner instead of the pivot.
         Vector2 p = new Vector2(localPos.x + (r.pivot.x * r.rect.width), localPos.y + (r.pivot.y * r.rect.height));
 
