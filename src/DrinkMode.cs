@@ -143,7 +143,7 @@ public class DrinkMode : MonoBehaviour
             {
                 i = 0;
             }
-            penaImage.sprite = penaMass[i].listSprite[num];;
+            penaImage.sprite = penaMass[i].listSprite[num];
             i++;
         }).AddTo(disposable);
 
@@ -180,10 +180,9 @@ public class DrinkMode : MonoBehaviour
         InstFruits();
 
         // Collects every Rigidbody2D in the scene, not just the fruit just spawned.
-        var a = FindObjectsOfType<Rigidbody2D>();
-        foreach (var i2 in a)
+        foreach (var body in FindObjectsOfType<Rigidbody2D>())
         {
-            fruitBodyList.Add(i2);
+            fruitBodyList.Add(body);
         }
     }
 
