@@ -45,26 +45,22 @@ public static class MyUtils
 	/// </summary>
 	public static void ToGray(this Image img, float time)
 	{
-		var col = img.color;
-		img.color = Color.Lerp(Color.gray, col, time);
+		img.color = Color.Lerp(Color.gray, img.color, time);
 	}
 
 	public static void ToWhite(this Image img, float time)
 	{
-		var col = img.color;
-		img.color = Color.Lerp(Color.white, col, time);
+		img.color = Color.Lerp(Color.white, img.color, time);
 	}
 
 	public static void ToColor(this Image img, Color color, float time)
 	{
-		var col = img.color;
-		img.color = Color.Lerp(color, col, time);
+		img.color = Color.Lerp(color, img.color, time);
 	}
 
 	public static void SaveBool(string name, bool value)
 	{
-		int tmp = value ? 1 : 0;
-		PlayerPrefs.SetInt(name, tmp);
+		PlayerPrefs.SetInt(name, value ? 1 : 0);
 	}
 
 	/// <summary>
@@ -78,7 +74,6 @@ public static class MyUtils
 			return false;
 		}
 
-		int tmp = PlayerPrefs.GetInt (name);
-		return tmp == 1;
+		return PlayerPrefs.GetInt (name) == 1;
 	}
 }
