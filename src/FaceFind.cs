@@ -5,5 +5,4 @@ using DG.Tweening;
 /// Component with no behaviour of its own.
 /// </summary>
 public class FaceFind : MonoBehaviour {
-	public FaceFind() {}
 }
