@@ -12,7 +12,7 @@ public class LocalizeText : MonoBehaviour
 	/// </summary>
 	void Awake ()
     {
-		if (Application.systemLanguage.ToString() == "Russian")
+		if (Application.systemLanguage == SystemLanguage.Russian)
         {
             this.GetComponent<Text>().text = text_ru.Replace("NEWLINE","\n");
         }
